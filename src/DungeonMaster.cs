@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Manager;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+namespace Manager {
+
 /// <summary>
 /// Keeps the four-hero party in static fields and drops any duplicate instance whose Start runs
 /// after the first one has.
@@ -118,4 +120,5 @@ public class PartyManager : MonoBehaviour {
 			}
 		}
 	}
+}
 }

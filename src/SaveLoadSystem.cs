@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Manager;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;

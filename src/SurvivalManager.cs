@@ -277,7 +277,7 @@ public class SurvivalManager : MonoBehaviour
     {
         Transform targetTile;
 
-        RubricTile[] openTiles = CubeManager.instance.GetOpenTiles(pushed:false);
+        RubricTile[] openTiles = CubeManager.instance.GetOpenTiles(false);
         targetTile = openTiles[UnityEngine.Random.Range(0, openTiles.Length)].transform;
 
         Instantiate(potionItem, targetTile.position + (targetTile.up * 0.5f), targetTile.rotation * Quaternion.Euler(-90, 0, 0));

@@ -67,7 +67,8 @@ public class TurnManager : MonoBehaviour
         Versus,
         Encounter,
         Tutorial,
-        Dungeon
+        Dungeon,
+        ImprovedCombat
     }
 
     static bool gameOver = false;
