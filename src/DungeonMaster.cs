@@ -201,7 +201,8 @@ public class DungeonMaster : MonoBehaviour {
 
     public void LoadDungeon()
     {
-
+        TurnManager.instance.SwitchToDungeon();
+        StartNewDungeon();
     }
     public void StartNewDungeon()
     {

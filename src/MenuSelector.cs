@@ -33,6 +33,12 @@ public class MenuSelector : MonoBehaviour
     {
         // set the instance
         instance = this;
+        cameraController.onRotate.AddListener(CheckCameraMovement);
+    }
+
+    void OnMouseUpAsButton()
+    {
+        Select();
     }
 
     /// <summary> Called when the player looks directly at one fo the menu selecctors. Triggers whatever is in the inspector field for that face. </summary>

@@ -263,6 +263,7 @@ public class TurnManager : MonoBehaviour
                 NPCs[i].NpcTick(true);
             }
         }
+        if (SurvivalManager.manager != null) SurvivalManager.manager.Tick();
 
         // Index 1 stands for the NPC side while they move; NpcTurnEnd sets it back to 0.
         currentPlayerIndex = 1;

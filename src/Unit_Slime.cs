@@ -94,6 +94,7 @@ public class Unit_Slime : Unit
         GameObject copy = Instantiate(gameObject, nearestTile.position + (nearestTile.up * 0.85f), nearestTile.rotation);
         Unit_Slime copyScript = copy.GetComponent<Unit_Slime>();
         copyScript.MoveToNewTile(nearestTile);
+        TurnManager.NPCs.Add(copyScript);
         // Copy hit points
         copyScript.healthBar.currentHealth = healthBar.currentHealth;
         copyScript.healthBar.UpdateHealthBar();
