@@ -95,6 +95,7 @@ public static class Host
         {
             string n = u.GetFullName();
             if (string.IsNullOrWhiteSpace(n)) n = u.GetJobTitle();
+            if (string.IsNullOrWhiteSpace(n)) n = u.name.Replace("(Clone)", "");
             seen[n] = seen.TryGetValue(n, out int k) ? k + 1 : 1;
             names[u] = seen[n] == 1 ? n : n + "#" + seen[n];
         }
@@ -127,6 +128,7 @@ public static class Host
 
     static string Click(string name)
     {
+        NameThings();
         List<Button> buttons = Engine.Objects.Where(o => string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)).Select(o => o.GetComponent<Button>()).Where(b => b != null).ToList();
         if (buttons.Count == 0) return "no button named '" + name + "'";
         Button button = buttons.FirstOrDefault(Clickable);
@@ -136,7 +138,10 @@ public static class Host
         return "";
     }
 
-    /// <summary>A screen point over the object's collider that reaches it first, trying its centre and then towards its corners.</summary>
+    /// <summary>
+    /// A screen point over the object's collider where a tap reaches it (or what stands on it), trying
+    /// its centre first and then towards its corners.
+    /// </summary>
     static bool ScreenPoint(GameObject go, out Vector3 point)
     {
         point = Vector3.zero;
@@ -145,17 +150,17 @@ public static class Host
         if (col == null || cam == null) return false;
         Bounds b = col.bounds;
         int mask = ~(1 << LayerMask.NameToLayer("Ignore Raycast"));
-        bool found = false;
-        for (int i = 0; i < 9 && !found; i++)
+        for (int i = 0; i < 9; i++)
         {
             Vector3 corner = i == 0 ? Vector3.zero : new Vector3((i & 1) == 0 ? -0.8f : 0.8f, (i & 2) == 0 ? -0.8f : 0.8f, (i & 4) == 0 ? -0.8f : 0.8f);
             Vector3 p = cam.WorldToScreenPoint(b.center + Vector3.Scale(b.extents, corner));
             if (i == 0) point = p;
-            if (p.z <= 0) continue;
-            found = Physics.Raycast(cam.ScreenPointToRay(p), out RaycastHit hit, 1000f, mask) && hit.collider == col;
-            if (found) point = p;
+            if (p.z <= 0 || !Physics.Raycast(cam.ScreenPointToRay(p), out RaycastHit hit, 1000f, mask)) continue;
+            Transform t = hit.transform;
+            while (t != null && t != col.transform) t = t.parent;
+            if (t != null) { point = p; return true; }
         }
-        return point.z > 0;
+        return false;
     }
 
     static Touch Finger(int id, Vector3 p, TouchPhase phase)
@@ -355,7 +360,7 @@ public static class Host
 
         List<string> status = new List<string>();
         if (TurnManager.instance != null) status.Add("mode " + TurnManager.Mode);
-        if (DungeonMaster.instance != null) status.Add("floor " + DungeonMaster.instance.currentLevel + " (" + DungeonMaster.instance.floor + ")");
+        if (DungeonMaster.instance != null && TurnManager.Mode != TurnManager.GameMode.Versus && TurnManager.Mode != TurnManager.GameMode.Tutorial) status.Add("floor " + DungeonMaster.instance.currentLevel + " (" + DungeonMaster.instance.floor + ")");
         if (PartyInventory.instance != null) status.Add("gold " + PartyInventory.instance.Gold);
         if (CubeManager.instance != null) status.Add("cube turns left " + TurnManager.cubeTurnsLeft + "/" + TurnManager.cubeTurns);
         if (UnityEngine.Advertisements.Advertisement.Banner.shownPlacement != null) status.Add("ad banner shown");
@@ -376,9 +381,25 @@ public static class Host
             sb.Append("  ").Append(name).Append(": ").Append(OneLine(t.Value)).Append('\n');
         }
 
+        foreach (AttackDisplay d in All<AttackDisplay>().Where(d => Visible(d, 1)))
+        {
+            // The nine cells as the panel colours them: x reached, o the hero, . out of reach.
+            IEnumerable<string> rows = Enumerable.Range(0, 3).Select(r => new string(Enumerable.Range(0, 3).Select(c =>
+            {
+                Color k = d.transform.GetChild(r * 3 + c).GetComponent<Image>().color;
+                return k.g < 0.5f && k.r > 0.5f ? 'x' : k.b > 0.9f ? 'o' : '.';
+            }).ToArray()));
+            sb.Append("  attack pattern: ").Append(string.Join(" / ", rows)).Append('\n');
+        }
+
         IEnumerable<string> buttons = Engine.Objects.Select(o => o.GetComponent<Button>()).Where(b => b != null && Clickable(b)).Select(b => b.name).Distinct();
         sb.Append("buttons: ").Append(string.Join(" ", buttons)).Append('\n');
 
+        if (Camera.main != null && Camera.main.GetComponent<CameraMovement>() != null)
+        {
+            Vector3 back = -Camera.main.transform.forward;
+            sb.Append("camera sees: ").Append(string.Join(", ", Enumerable.Range(0, 6).Where(f => Vector3.Dot(back, FaceNormals[f]) > 0.2f).OrderByDescending(f => Vector3.Dot(back, FaceNormals[f])).Select(f => FaceNames[f]))).Append('\n');
+        }
         if (CubeManager.instance != null && CubeManager.instance.transform.position.magnitude < 1f) ShowBoard(sb, names);
 
         List<Unit> heroes = names.Keys.Where(u => !u.isNpc && !(u is Dungeon_Pawn)).ToList();
@@ -392,10 +413,19 @@ public static class Host
             sb.Append('\n');
         }
 
+        bool atShop = Camera.main != null && All<ShopSelection>().Any(s => Vector3.Distance(s.shopCameraPosition.position, Camera.main.transform.position) < 0.5f);
+        List<string> shop = All<ShopItem>().Where(i => atShop && Active(i.gameObject)).Select(i => i.name).ToList();
+        if (shop.Count > 0) sb.Append("shop items: ").Append(string.Join(", ", shop)).Append('\n');
         List<string> slots = All<ItemSlot>().Where(s => s.Equipment != null && Visible(s, 1)).Select(s => s.name + "=" + Gear(s.Equipment)).ToList();
         if (slots.Count > 0) sb.Append("items: ").Append(string.Join(", ", slots)).Append('\n');
         if (ItemCursor.instance != null && ItemCursor.instance.icon.enabled) sb.Append("holding an item\n");
         return sb.ToString().TrimEnd('\n');
+    }
+
+    static string Name(Transform t, Dictionary<Unit, string> names)
+    {
+        Unit u = t.GetComponent<Unit>();
+        return u != null && names.TryGetValue(u, out string n) ? n : t.name;
     }
 
     static void ShowBoard(StringBuilder sb, Dictionary<Unit, string> names)
@@ -411,18 +441,23 @@ public static class Host
             sb.Append(string.Join(" / ", rows.Select(r => string.Join(" ", r.OrderBy(t => Col(t.transform)).Select(t => t.name)))));
             sb.Append('\n');
         }
+        List<string> lines = All<CombatConnection>().Where(c => c.start != null && c.end != null)
+            .Select(c => Name(c.start, names) + " > " + Name(c.end, names)).ToList();
+        if (lines.Count > 0) sb.Append("  attack lines: ").Append(string.Join(", ", lines)).Append('\n');
         foreach (RubricTile t in tiles.OrderBy(t => int.Parse(t.name.Substring(1))))
         {
             List<string> what = new List<string>();
             if (t.assignedUnit != null)
             {
                 Unit u = t.assignedUnit;
-                what.Add((names.TryGetValue(u, out string n) ? n : u.name) + " (team " + u.teamIndex + " " + u.GetJobTitle() + " " + Health(u) + ")");
+                what.Add(Name(u.transform, names) + " (team " + u.teamIndex + " " + u.GetJobTitle() + " " + Health(u) + ")");
             }
             if (t.assignedObstacle != null) what.Add(t.assignedObstacle.name.Replace("(Clone)", ""));
             if (t.coins != null) what.Add("coins " + t.coins.coinCount);
             if (t.assignedItem != null) what.Add("item " + t.assignedItem.name.Replace("(Clone)", ""));
-            if (t.GetComponentInChildren<Stairs>() != null) what.Add("door");
+            Stairs door = t.GetComponentInChildren<Stairs>(true);
+            if (door != null) what.Add(door.transform.childCount > 0 && door.transform.GetChild(0).gameObject.activeSelf ? "stairs open" : "door");
+            if (TurnManager.Mode == TurnManager.GameMode.Dungeon && t.tileType != RubricTile.DungeonTileType.None) what.Add(t.tileType.ToString().ToLowerInvariant());
             if (t.highlight != null && t.highlight.enabled) what.Add(t.highlight.material.color.g < 0.5f ? "target" : "lit");
             if (what.Count > 0) sb.Append("  ").Append(t.name).Append(' ').Append(FaceNames[Face(t.transform)]).Append(": ").Append(string.Join(", ", what)).Append('\n');
         }

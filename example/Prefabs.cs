@@ -20,7 +20,7 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A cube piece (Cube layer, 1 unit) with a tile on each side, 0.525 out so the tile layer lies
+    /// A cube piece (Cube layer, 1 unit) with a tile on each side, 0.58 out so the tile layer lies
     /// just outside the piece; tile up is the side's outward normal. Each tile: child 0 the face,
     /// child 1 the highlight.
     /// </summary>
@@ -34,7 +34,7 @@ public static partial class Scenes
             Vector3[] normals = { Vector3.up, Vector3.down, Vector3.right, Vector3.left, Vector3.forward, Vector3.back };
             for (int i = 0; i < 6; i++)
             {
-                GameObject tile = Box(names[i], piece.transform, normals[i] * 0.525f, new Vector3(1, 0.05f, 1), "Tile");
+                GameObject tile = Box(names[i], piece.transform, normals[i] * 0.58f, new Vector3(1, 0.05f, 1), "Tile");
                 tile.transform.localRotation = Quaternion.LookRotation(i < 2 ? Vector3.forward : Vector3.up, normals[i]);
                 Add<RubricTile>(tile);
                 Rend<MeshRenderer>(Obj("Face", tile.transform), Color.white);
@@ -190,6 +190,6 @@ public static partial class Scenes
     static void Scene<T>(string name, int attack, int variance, int health, int team, int column) where T : Unit
     {
         GameObject go = UnitObj<T>(name, attack, variance, health, team, false);
-        go.transform.position = new Vector3(column * 1.2f - 1.2f, 1.725f + 0.85f, team == 0 ? -1.2f : 1.2f);
+        go.transform.position = new Vector3(column * 1.2f - 1.2f, 1.78f + 0.85f, team == 0 ? -1.2f : 1.2f);
     }
 }

@@ -106,7 +106,7 @@ public static partial class Scenes
         Vector3[] tops = { Vector3.zero, new Vector3(180, 0, 0), new Vector3(0, 0, 90), new Vector3(0, 0, 270), new Vector3(270, 0, 0), new Vector3(90, 0, 0) };
         for (int i = 0; i < 6; i++)
         {
-            Side side = Add<Side>(Obj(sides[i], anchor, normals[i] * 1.725f, "Ignore Raycast"));
+            Side side = Add<Side>(Obj(sides[i], anchor, normals[i] * 1.78f, "Ignore Raycast"));
             Vector3 n = normals[i];
             side.gameObject.AddComponent<BoxCollider>().size = new Vector3(n.x != 0 ? 0.2f : 3.3f, n.y != 0 ? 0.2f : 3.3f, n.z != 0 ? 0.2f : 3.3f);
             side.id = i;
@@ -130,7 +130,8 @@ public static partial class Scenes
         master.partyPawn = Pawn();
         master.goldPilePrefab = CoinPilePrefab("GoldPile");
         master.floorDisplay = Label("Floor", hud);
-        Btn("Map", hud, master.SwitchToDungeon);
+        bool run = !Loaded("Versus") && !Loaded("Tutorial");
+        if (run) Btn("Map", hud, master.SwitchToDungeon);
         Add<CombatConnections>(Obj("CombatConnections")).connectPrefab = AttackLine();
         Add<ActionSequencer>(Obj("ActionSequencer"));
         SpecialEffects effects = Add<SpecialEffects>(Obj("SpecialEffects"));
@@ -150,11 +151,11 @@ public static partial class Scenes
         guides.combatGuide = Guide("CombatGuide", guides, "Drag a tile's slice out of the cube and turn it with the arrows. Tap a hero, then a lit tile to move it. Attacks land when every hero has acted and every cube turn is spent, or at End Turn.", guides.ToggleCombatTutorial);
         guides.uiGuide = Guide("UIGuide", guides, "Gold, floor and cube turns left are shown at the top; party icons at the bottom open each hero's gear.", guides.ToggleUITutorial);
         guides.downtimeGuide = Guide("DowntimeGuide", guides, "At the campfire: Rest heals a third, Smith keeps a hero at the anvil, the shop face sells weapons.", guides.ToggleDowntimeTutorial);
-        Btn("Help", hud, guides.ShowTutorial);
+        if (run) Btn("Help", hud, guides.ShowTutorial);
 
         SceneLoader loader = Add<SceneLoader>(Obj("SceneLoader"));
         loader.activeScene = "Base";
-        loader.sceneNames = Loaded("Versus") || Loaded("Tutorial") ? new string[0] : new[] { "DungeonMenu", "Survival", "Inventory" };
+        loader.sceneNames = run ? new[] { "DungeonMenu", "Survival", "Inventory" } : new string[0];
         Add<AutoSaver>(Obj("AutoSaver"));
     }
 
@@ -185,17 +186,17 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The menu cube (campfire in a run, adventure menu alone) with one selectable face per side,
-    /// the shop on its front face, the campfire slots on top and the camp UI.
+    /// The menu cube (campfire in a run, adventure menu alone): one selectable face per side, a tap
+    /// on the cube selecting the face turned up; the shop on top with the campfire slots beside its
+    /// weapons, and the camp UI.
     /// </summary>
     static void DungeonMenu()
     {
-        GameObject cubeGo = Obj("MenuCube");
-        Rend<MeshRenderer>(cubeGo, Color.grey);
+        GameObject cubeGo = Box("MenuCube", null, Vector3.zero, Vector3.one * 3.6f);
         MenuCube menuCube = Add<MenuCube>(cubeGo);
         CameraMovement mover = Loaded("Base") ? Camera.main.GetComponent<CameraMovement>() : Rig(cubeGo.transform);
 
-        string[] faces = { "Camp", "Shop", "Survival", "Versus", "Tutorial", "NewRun" };
+        string[] faces = { "Shop", "Camp", "Survival", "Versus", "Tutorial", "NewRun" };
         string[][] scenes = { new string[0], new string[0], new[] { "Survival", "Base" }, new[] { "Versus", "Base" }, new[] { "Tutorial", "Base" }, new[] { "Base" } };
         Vector3[] normals = { Vector3.up, Vector3.back, Vector3.right, Vector3.forward, Vector3.left, Vector3.down };
         List<MenuSelection> selections = new List<MenuSelection>();
@@ -203,24 +204,24 @@ public static partial class Scenes
         {
             GameObject face = Obj(faces[i] + "Face", cubeGo.transform, normals[i] * 1.8f);
             face.transform.localRotation = Quaternion.LookRotation(i == 0 || i == 5 ? Vector3.forward : Vector3.up, normals[i]);
-            MenuSelection selection = i == 1 ? Add<ShopSelection>(face) : Add<MenuSelection>(face);
+            MenuSelection selection = i == 0 ? Add<ShopSelection>(face) : Add<MenuSelection>(face);
             Set(selection, "sceneNames", scenes[i]);
             Add<TextMeshPro>(Obj(faces[i] + "Title", face.transform, Vector3.up * 0.3f)).text = faces[i];
             selections.Add(selection);
         }
-        ShopSelection shop = (ShopSelection)selections[1];
+        ShopSelection shop = (ShopSelection)selections[0];
         shop.shopCameraPosition = Obj("ShopCamera", shop.transform, Vector3.up * 6).transform;
         shop.shopCameraPosition.localRotation = Quaternion.Euler(90, 0, 0);
         shop.weaponSlotsParent = Obj("ShopWeapons", shop.transform, Vector3.up * 0.15f).transform;
         int slot = 0;
         foreach (string weapon in LibraryWeapons())
         {
-            GameObject item = Box(weapon, shop.weaponSlotsParent, new Vector3(slot % 4 * 0.8f - 1.2f, 0, slot / 4 * 0.8f - 0.4f), new Vector3(0.6f, 0.2f, 0.6f), null, Color.yellow);
-            Add<ShopWeapon>(item);
+            Vector3 at = new Vector3(slot % 4 * 0.9f - 1.35f, 0, slot < 4 ? -1.45f : 1.45f);
+            Add<ShopWeapon>(Box(weapon, shop.weaponSlotsParent, at, new Vector3(0.6f, 0.2f, 0.4f), null, Color.yellow));
             slot++;
         }
 
-        MenuSelector menuSelector = Add<MenuSelector>(Obj("MenuSelector"));
+        MenuSelector menuSelector = Add<MenuSelector>(cubeGo);
         menuSelector.cameraController = mover;
         menuSelector.selections = selections.ToArray();
 
