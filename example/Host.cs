@@ -17,6 +17,7 @@ using TMPro;
 public static class Host
 {
     const string Help = "commands: click tap drag swipe press release hover key wait show quit";
+    static readonly Regex TileName = new Regex("^T[0-9]+$");
     static GameObject hovered;
 
     /// <summary>Runs one command line and returns what it prints (empty when nothing).</summary>
@@ -62,13 +63,6 @@ public static class Host
     }
 
     #region Names
-    static bool Active(GameObject go)
-    {
-        for (Transform t = go.transform; t != null; t = t.parent)
-            if (!t.gameObject.activeSelf) return false;
-        return true;
-    }
-
     static IEnumerable<T> All<T>() where T : Component
     {
         return Engine.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null);
@@ -77,10 +71,9 @@ public static class Host
     /// <summary>Gives tiles ("T1"...) and party icons ("Icon1"...) their short names once they are set up.</summary>
     static void NameThings()
     {
-        Regex tileName = new Regex("^T[0-9]+$");
         List<RubricTile> tiles = All<RubricTile>().Where(t => t.highlight != null && CubeManager.instance != null && !CubeManager.instance.tilesToDelete.Contains(t)).ToList();
-        int next = tiles.Where(t => tileName.IsMatch(t.name)).Select(t => int.Parse(t.name.Substring(1))).DefaultIfEmpty(0).Max() + 1;
-        foreach (RubricTile t in tiles.Where(t => !tileName.IsMatch(t.name)).OrderBy(t => Face(t.transform)).ThenBy(t => -Row(t.transform)).ThenBy(t => Col(t.transform)))
+        int next = tiles.Where(t => TileName.IsMatch(t.name)).Select(t => int.Parse(t.name.Substring(1))).DefaultIfEmpty(0).Max() + 1;
+        foreach (RubricTile t in tiles.Where(t => !TileName.IsMatch(t.name)).OrderBy(t => Face(t.transform)).ThenBy(t => -Row(t.transform)).ThenBy(t => Col(t.transform)))
             t.name = "T" + next++;
         foreach (UnitIcon icon in All<UnitIcon>())
             icon.name = "Icon" + (icon.index + 1);
@@ -108,8 +101,8 @@ public static class Host
         NameThings();
         foreach (KeyValuePair<Unit, string> u in UnitNames())
             if (string.Equals(u.Value, name, StringComparison.OrdinalIgnoreCase)) return u.Key.gameObject;
-        return Engine.Objects.Where(o => o.name == name).OrderBy(o => Active(o) ? 0 : 1).FirstOrDefault()
-            ?? Engine.Objects.Where(o => string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)).OrderBy(o => Active(o) ? 0 : 1).FirstOrDefault();
+        return Engine.Objects.Where(o => o.name == name).OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault()
+            ?? Engine.Objects.Where(o => string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)).OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault();
     }
     #endregion
 
@@ -117,7 +110,7 @@ public static class Host
     /// <summary>A button takes a click when it is active, interactable and no canvas group above it blocks the pointer.</summary>
     static bool Clickable(Button b)
     {
-        if (!Active(b.gameObject) || !b.enabled || !b.IsInteractable()) return false;
+        if (!b.gameObject.activeInHierarchy || !b.enabled || !b.IsInteractable()) return false;
         for (Transform t = b.transform; t != null; t = t.parent)
         {
             CanvasGroup g = t.GetComponent<CanvasGroup>();
@@ -264,6 +257,8 @@ public static class Host
                 foreach (IPointerEnterHandler h in go.GetComponents<MonoBehaviour>().OfType<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData());
             hovered = go;
         }
+        // UI positions are not laid out; the pointer is kept off the board so no 3D object takes the press.
+        Input.mousePosition = new Vector3(-1000, -1000, 0);
         ItemSlot slot = go != null ? go.GetComponent<ItemSlot>() : null;
         if (ItemCursor.instance != null) ItemCursor.instance.hoveredItemSlot = slot;
         if (press)
@@ -316,7 +311,7 @@ public static class Host
     /// <summary>Seen when active, not faded out and not shrunk to nothing by a parent.</summary>
     static bool Visible(Component c, float alpha)
     {
-        if (!Active(c.gameObject) || !((Behaviour)c).enabled) return false;
+        if (!c.gameObject.activeInHierarchy || !((Behaviour)c).enabled) return false;
         for (Transform t = c.transform; t != null; t = t.parent)
         {
             CanvasGroup g = t.GetComponent<CanvasGroup>();
@@ -410,11 +405,15 @@ public static class Host
             RubricTile tile = u.assignedTile != null ? u.assignedTile.GetComponent<RubricTile>() : null;
             if (tile != null && tile.assignedUnit == u) sb.Append(" | on ").Append(tile.name);
             if (u.takenAction) sb.Append(" | acted");
+            cakeslice.Outline outline = u.GetComponentInChildren<cakeslice.Outline>();
+            if (outline != null && outline.enabled) sb.Append(" | outlined");
+            if (u.icon != null && u.icon.upgradeAvailable.enabled) sb.Append(" | upgrade affordable");
+            if (u.icon != null && u.icon.isSmithing) sb.Append(" | smithing");
             sb.Append('\n');
         }
 
         bool atShop = Camera.main != null && All<ShopSelection>().Any(s => Vector3.Distance(s.shopCameraPosition.position, Camera.main.transform.position) < 0.5f);
-        List<string> shop = All<ShopItem>().Where(i => atShop && Active(i.gameObject)).Select(i => i.name).ToList();
+        List<string> shop = All<ShopItem>().Where(i => atShop && i.gameObject.activeInHierarchy).Select(i => i.name).ToList();
         if (shop.Count > 0) sb.Append("shop items: ").Append(string.Join(", ", shop)).Append('\n');
         List<string> slots = All<ItemSlot>().Where(s => s.Equipment != null && Visible(s, 1)).Select(s => s.name + "=" + Gear(s.Equipment)).ToList();
         if (slots.Count > 0) sb.Append("items: ").Append(string.Join(", ", slots)).Append('\n');
@@ -430,7 +429,7 @@ public static class Host
 
     static void ShowBoard(StringBuilder sb, Dictionary<Unit, string> names)
     {
-        List<RubricTile> tiles = All<RubricTile>().Where(t => t.enabled && new Regex("^T[0-9]+$").IsMatch(t.name)).ToList();
+        List<RubricTile> tiles = All<RubricTile>().Where(t => t.enabled && TileName.IsMatch(t.name)).ToList();
         if (tiles.Count == 0) return;
         sb.Append("board:\n");
         for (int f = 0; f < 6; f++)
@@ -454,7 +453,8 @@ public static class Host
             }
             if (t.assignedObstacle != null) what.Add(t.assignedObstacle.name.Replace("(Clone)", ""));
             if (t.coins != null) what.Add("coins " + t.coins.coinCount);
-            if (t.assignedItem != null) what.Add("item " + t.assignedItem.name.Replace("(Clone)", ""));
+            foreach (Item item in All<Item>().Where(i => i == t.assignedItem || Vector3.Distance(i.transform.position, t.transform.position) < 0.6f))
+                what.Add(item.name.Replace("(Clone)", ""));
             Stairs door = t.GetComponentInChildren<Stairs>(true);
             if (door != null) what.Add(door.transform.childCount > 0 && door.transform.GetChild(0).gameObject.activeSelf ? "stairs open" : "door");
             if (TurnManager.Mode == TurnManager.GameMode.Dungeon && t.tileType != RubricTile.DungeonTileType.None) what.Add(t.tileType.ToString().ToLowerInvariant());

@@ -19,7 +19,7 @@ public static class Program
         {
             string output = Host.Do(line);
             if (output.Length > 0) Console.WriteLine(output);
-            if (line.Trim() == "quit") break;
+            if (line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase)) break;
         }
     }
 }

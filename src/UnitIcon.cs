@@ -52,7 +52,7 @@ public class UnitIcon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 
             if (unitInventory.weapon.CalculateUpgradeCost() <= PartyInventory.instance.Gold)
                 displayUpgrade = true;
-            if (unitInventory.weapon.CalculateUpgradeCost() <= PartyInventory.instance.Gold)
+            if (unitInventory.armor.CalculateUpgradeCost() <= PartyInventory.instance.Gold)
                 displayUpgrade = true;
 
             if(displayUpgrade)
