@@ -156,7 +156,7 @@ public static partial class Scenes
         SceneLoader loader = Add<SceneLoader>(Obj("SceneLoader"));
         loader.activeScene = "Base";
         loader.sceneNames = run ? new[] { "DungeonMenu", "Survival", "Inventory" } : new string[0];
-        Add<AutoSaver>(Obj("AutoSaver"));
+        if (run) Add<AutoSaver>(Obj("AutoSaver"));
     }
 
     static CanvasGroup Arrows(string name, Selector selector, ArrowRotator.Axis axis)

@@ -62,7 +62,7 @@ public class Blacksmith {
         if(index < 0) {
             index = Random.Range(0, weapons.Length);
         }
-        Weapon weapon = weapons[index];
+        Weapon weapon = new Weapon(weapons[index].name, weapons[index].description, weapons[index].damage, weapons[index].variance) { value = weapons[index].value };
         // Integer Random.Range excludes its maximum, so enchant is tier or tier+1.
         weapon.enchant = Random.Range(tier, tier+2);
         List<Trait.WeaponTrait> traits = new List<Trait.WeaponTrait>();

@@ -136,6 +136,7 @@ public class CubeManager : MonoBehaviour {
 		instance = this;
 
 		transform.position = Vector3.zero;
+		transform.parent.rotation = Quaternion.identity;
 		selectionsParent.position = Vector3.zero;
 
 		startTiles = new List<RubricTile>();

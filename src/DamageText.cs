@@ -59,7 +59,7 @@ public class DamageText : MonoBehaviour {
 
 		colors = text.colorGradient;
 
-		if(pool == null) {
+		if(pool == null || pool[0] == null) {
 			pool = FindObjectsOfType<DamageText>();
 		}
 	}

@@ -27,13 +27,14 @@ public class PartyManager : MonoBehaviour {
 	public GameObject archerPrefab;
 
 	private void Start() {
-		// The static flag outlives this object, so every later copy is destroyed before it can
-		// overwrite instance or clear UnitSlots.
-		if (initialized) {
+		// The static flag outlives this object, so every later copy is destroyed while the first
+		// lives; once a reload has destroyed it (a restarted run), the new one starts a new party.
+		if (initialized && instance != null) {
 			DestroyImmediate(gameObject);
 			return;
 		}
 		initialized = true;
+		currentParty.Clear();
 		Blacksmith.RetrieveBaseGear();
 		instance = this;
 		// One bookkeeping slot per campfire slot; RecruitUnit fills the first empty entry.

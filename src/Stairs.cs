@@ -34,7 +34,7 @@ public class Stairs : MonoBehaviour
         // nothing.
         if(!unlocked) { return; }
 
-        DungeonMaster.instance.Descend();
+        SurvivalManager.manager.NextFloor();
         unlocked = false;
     }
 

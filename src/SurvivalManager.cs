@@ -43,7 +43,7 @@ public class SurvivalManager : MonoBehaviour
     public static RectTransform[] ticks;
 
     /// <summary>
-    /// Static state survives scene reloads, which is why Start resets the timeline and turn count.
+    /// Static state survives scene reloads, which is why Start resets the timeline, turn count and kills.
     /// </summary>
     public static int turnCount = 0;
     public static List<TickEvent> timeline = new List<TickEvent>();
@@ -90,6 +90,7 @@ public class SurvivalManager : MonoBehaviour
         TurnText = tickParent.parent.GetComponentInChildren<Text>();
         TurnText.text = "1";
         turnCount = 1;
+        kills = 0;
 
         ticks = new RectTransform[tickParent.childCount];
         for (int i = 0; i < tickParent.childCount; i++)

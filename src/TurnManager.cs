@@ -186,7 +186,7 @@ public class TurnManager : MonoBehaviour
             Destroy(npc);
         }
 
-        npcs = new List<Unit>();
+        npcs = NPCs = new List<Unit>();
     }
 
     public void ResetTurns()

@@ -90,7 +90,8 @@ public class Unit_Burrower : Unit
 
     public override Transform[] GetMovementOptions()
     {
-        // No movement or attack options while burrowed or on the surfacing turn.
+        // No movement options while burrowed or on the surfacing turn; attack options only
+        // once Emerge has let it attack again.
         if(burrowTimer > 0)
             return new Transform[0];
 
@@ -106,7 +107,7 @@ public class Unit_Burrower : Unit
 
     public override Transform[] GetAttackOptions()
     {
-        if(burrowTimer > 0)
+        if(burrowTimer > 0 && !canAttack)
             return new Transform[0];
 
         List<Transform> list = new List<Transform>();
