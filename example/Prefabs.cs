@@ -56,14 +56,14 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The floor's exit. Its own box finds the tile under it; the stairs child (hidden until the
-    /// floor is cleared) has the collider a tap on the stairs hits.
+    /// The floor's exit. Its own box (Ignore Raycast, so taps reach the tile) finds the tile under
+    /// it; the stairs child (hidden until the floor is cleared) has the collider a tap on the stairs hits.
     /// </summary>
     static GameObject Door()
     {
         return Prefab("Door", () =>
         {
-            GameObject door = Obj("Door");
+            GameObject door = Obj("Door", null, Vector3.zero, "Ignore Raycast");
             door.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.3f, 0.8f);
             Stairs stairs = Add<Stairs>(door);
             GameObject mesh = Box("Stairs", door.transform, Vector3.up * 0.2f, new Vector3(0.8f, 0.3f, 0.8f), null, Color.black);

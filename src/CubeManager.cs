@@ -223,7 +223,7 @@ public class CubeManager : MonoBehaviour {
 		LayerMask tilemask = 1 << LayerMask.NameToLayer("Tile");
 		// Obstacles from a loaded save are re-placed on whichever tile collider lies within 0.1 of
 		// the stored position.
-		if(SaveLoadSystem.currentSave != null) {
+		if(SaveLoadSystem.currentSave != null && SaveLoadSystem.currentSave.floor == DungeonMaster.FloorType.Encounter) {
 			for(int i = 0; i < SaveLoadSystem.currentSave.obstacles.Length; i++) {
                 SaveLoadSystem.SaveData.ObstacleState state = SaveLoadSystem.currentSave.obstacles[i];
                 GameObject newObs = Instantiate(obstaclesProps[state.obstacleIndex]);

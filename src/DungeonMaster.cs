@@ -91,6 +91,7 @@ public class DungeonMaster : MonoBehaviour {
         MenuCube.instance.SlideIn(null, 0f);
         SwitchToCampfire(true);
         FindObjectOfType<PartyManager>().RecruitParty();
+        SaveLoadSystem.currentSave = null;
     }
     public void StartEncounter()
     {
@@ -356,6 +357,7 @@ public class DungeonMaster : MonoBehaviour {
                 tile = tiles[0].transform;
             }
             Unit loadUnit = SurvivalManager.manager.Spawn(enemyToSpawn, tile);
+            loadUnit.spawnLibraryIndex = save.enemyUnits[i].spawnIndex;
             loadUnit.takenAction = save.enemyUnits[i].takenAction;
             loadUnit.SetEmission(loadUnit.takenAction ? .5f : 1f);
             loadUnit.LazyStarterKit();

@@ -83,7 +83,7 @@ public class TurnManager : MonoBehaviour
         // Static copies of inspector values let static methods read them without an instance.
         Mode = mode;
 
-        cubeTurnsLeft = cubeTurns;
+        cubeTurnsLeft = SaveLoadSystem.currentSave != null ? SaveLoadSystem.currentSave.turnsLeft : cubeTurns;
         actionCount = setting_actionCount;
 
 		players = new List<Player>();
