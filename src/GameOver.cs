@@ -25,6 +25,7 @@ public class GameOver : MonoBehaviour
 
     public void EndGame()
     {
+        TurnManager.gameOver = true;
         gameOverPanel.SetActive(true);
         turnsText.text = "Most Turns: " + GetTurns().ToString();
         killsText.text = "Most Kills: " + GetKills().ToString();

@@ -8,7 +8,7 @@ public class Stairs : MonoBehaviour
     public static Stairs instance;
 
     public MeshRenderer stairMesh;
-    bool unlocked;
+    public bool unlocked;
 
     void Start()
     {

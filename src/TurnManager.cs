@@ -71,7 +71,7 @@ public class TurnManager : MonoBehaviour
         ImprovedCombat
     }
 
-    static bool gameOver = false;
+    public static bool gameOver = false;
 
     void Awake()
     {
@@ -82,6 +82,7 @@ public class TurnManager : MonoBehaviour
     {
         // Static copies of inspector values let static methods read them without an instance.
         Mode = mode;
+        gameOver = false;
 
         cubeTurnsLeft = SaveLoadSystem.currentSave != null ? SaveLoadSystem.currentSave.turnsLeft : cubeTurns;
         actionCount = setting_actionCount;
@@ -260,10 +261,10 @@ public class TurnManager : MonoBehaviour
         {
             for (int i = 0; i < NPCs.Count; i++)
             {
-                NPCs[i].NpcTick(true);
+                NPCs[i].NpcTick(!gameOver);
             }
         }
-        if (SurvivalManager.manager != null) SurvivalManager.manager.Tick();
+        if (!gameOver && SurvivalManager.manager != null) SurvivalManager.manager.Tick();
 
         // Index 1 stands for the NPC side while they move; NpcTurnEnd sets it back to 0.
         currentPlayerIndex = 1;

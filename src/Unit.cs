@@ -411,7 +411,7 @@ public class Unit : MonoBehaviour
         {
             SurvivalManager.kills++;
             DungeonMaster.instance.SpawnGold(assignedTile);
-            if (TurnManager.NPCs.Count == 0)
+            if (TurnManager.NPCs.Count == 0 && !Stairs.instance.unlocked)
             {
                 SurvivalManager.manager.FloorComplete();
                 Stairs.instance.Unlock();

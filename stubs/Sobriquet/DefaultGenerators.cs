@@ -1,7 +1,7 @@
 // Stands in for the name library's DefaultGenerators (the rest of the vendored Sobriquet): each
 // generator joins a weighted start and a weighted end from small sample lists of WeightedName,
-// drawn with a System.Random seeded by the constructor's number.
-using System;
+// drawn with UnityEngine.Random (as NameGenerator's own coin flip), so names differ from start to
+// start; the constructor's number is the caller's and draws nothing.
 
 namespace Sobriquet
 {
@@ -13,14 +13,13 @@ namespace Sobriquet
 
         public DefaultGenerators(int seed)
         {
-            Random random = new Random(seed);
-            MaleFirstName = new Generator(random,
+            MaleFirstName = new Generator(
                 Parts("Al 3", "Bor 2", "Ced 2", "Dar 3", "Ed 3", "Gar 2", "Hal 2", "Ivo 1", "Jor 2", "Ken 2", "Lor 1", "Mar 3"),
                 Parts("ric 3", "an 3", "win 2", "mund 1", "bert 2", "old 2", "ias 1", "o 2", "en 3", "ard 2"));
-            FemaleFirstName = new Generator(random,
+            FemaleFirstName = new Generator(
                 Parts("Bri 2", "Cel 2", "Dar 2", "El 3", "Fen 1", "Gwen 2", "Is 2", "Lil 3", "Mar 2", "Ros 2", "Syl 1", "Tam 1"),
                 Parts("a 3", "ina 2", "wyn 2", "ra 3", "isse 2", "ith 1", "ys 1", "ana 2", "ette 1", "ia 2"));
-            LastName = new Generator(random,
+            LastName = new Generator(
                 Parts("Ash 2", "Black 3", "Bright 1", "Cold 1", "Dun 2", "Fair 2", "Grey 3", "Hart 2", "Iron 2", "Oak 2", "Stone 3", "Wolf 2"),
                 Parts("ford 3", "wood 3", "brook 2", "well 2", "more 1", "vale 2", "hill 3", "stead 1", "croft 1", "ley 2"));
         }
@@ -39,13 +38,11 @@ namespace Sobriquet
 
         public class Generator
         {
-            readonly Random random;
             readonly WeightedName[] starts, ends;
             string last;
 
-            public Generator(Random random, WeightedName[] starts, WeightedName[] ends)
+            public Generator(WeightedName[] starts, WeightedName[] ends)
             {
-                this.random = random;
                 this.starts = starts;
                 this.ends = ends;
             }
@@ -69,7 +66,7 @@ namespace Sobriquet
                 {
                     total += name.Weight;
                 }
-                int roll = random.Next(total);
+                int roll = UnityEngine.Random.Range(0, total);
                 int i = 0;
                 while (roll >= names[i].Weight)
                 {
