@@ -305,6 +305,8 @@ public class TurnManager : MonoBehaviour
         }
 
         attacksHandled = true;
+        // The round's hits turn the cube, so the player's input waits until NpcTurnEnd.
+        currentPlayerIndex = 1;
 
         for (int i = 0; i < NPCs.Count; i++)
         {

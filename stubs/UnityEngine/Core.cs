@@ -238,7 +238,9 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale => par == null ? ls : Vector3.Scale(par.lossyScale, ls);
+        // Each local axis's length in the world, so a child turned inside a stretched parent reads its own stretch.
+        public Vector3 lossyScale => par == null ? ls : new Vector3(AxisLength(Vector3.right), AxisLength(Vector3.up), AxisLength(Vector3.forward));
+        float AxisLength(Vector3 axis) => (TransformPoint(axis) - TransformPoint(Vector3.zero)).magnitude;
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
@@ -278,7 +280,7 @@ namespace UnityEngine
             {
                 position = wp;
                 rotation = wr;
-                ls = p == null ? wls : new Vector3(Div(wls.x, p.lossyScale.x), Div(wls.y, p.lossyScale.y), Div(wls.z, p.lossyScale.z));
+                ls = p == null ? wls : new Vector3(Div(wls.x, p.AxisLength(lr * Vector3.right)), Div(wls.y, p.AxisLength(lr * Vector3.up)), Div(wls.z, p.AxisLength(lr * Vector3.forward)));
             }
             if (wasActive != go.activeInHierarchy || wasWoken != go.Woken) Engine.RefreshTree(go);
         }

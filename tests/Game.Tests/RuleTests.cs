@@ -322,4 +322,32 @@ public class RuleTests : GameTest
             Assert.Equal(9, Object.FindObjectsOfType<RubricTile>().Count(t => Vector3.Distance(t.transform.up, n) < 0.01f && Vector3.Dot(t.transform.position, n) > 1.7f));
         Clean();
     }
+
+    [Fact]
+    public void Round_StartedByTheLastCubeTurn_FindsTheFaceOfAnEnemyTheSliceCarried()
+    {
+        Encounter();
+        ClearEnemies();
+        PlaceParty("T5", "T2", "T3", "T6");
+        // Spawned by the timeline: bound to no face until the round starts.
+        SurvivalManager.manager.Spawn(SurvivalManager.manager.spawnLibrary.First(s => s.enemyPrefab.GetComponent<Unit_Shade>() != null).enemyPrefab, Tile("T41"));
+        foreach (Unit hero in DungeonMaster.instance.party) hero.takenAction = true;
+        TurnManager.cubeTurnsLeft = 1;
+        Do("drag T4 left", "wait 1", "click RotateLeft", "wait 3");
+        Assert.Contains("TurnNumber: 2", Show());
+        Clean();
+    }
+
+    [Fact]
+    public void Round_WhileItsHitsTurnTheCube_NoSliceIsPulledOut()
+    {
+        Encounter();
+        ClearEnemies();
+        PlaceParty("T5", "T2", "T3", "T6");
+        Spawn<Unit_Shade>("T4");
+        Do("click EndTurn", "drag T7 left", "wait 0.5");
+        Assert.DoesNotContain("RotateLeft", Show());
+        Assert.False(Selector.instance.seperated);
+        Clean();
+    }
 }
