@@ -223,7 +223,9 @@ public static partial class Scenes
 
         MenuSelector menuSelector = Add<MenuSelector>(cubeGo);
         menuSelector.cameraController = mover;
-        menuSelector.selections = selections.ToArray();
+        // MenuSelector's ring as right swipes bring it up: Shop (top), Tutorial (left), NewRun (bottom),
+        // Survival (right); up and down swipes bring Camp (front) and Versus (back) up
+        menuSelector.selections = new[] { selections[0], selections[4], selections[5], selections[2] };
 
         PartyManager party = Add<PartyManager>(Obj("Party"));
         party.campFireSlots = new Transform[4];

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// On the main camera, under a vertical joint under a horizontal joint. A two-finger swipe turns the
-/// rig a quarter turn around the anchor; the rig moves to the anchor whenever the anchor changes.
+/// rig a quarter turn around the anchor, or, while the anchor is the menu cube, turns the cube itself
+/// a quarter turn so that another face comes up; the rig moves to the anchor whenever the anchor changes.
 /// Slides and the shop take control away with HijackMovement and give it back with ResumeControl.
 /// </summary>
 public class CameraMovement : MonoBehaviour
@@ -25,6 +26,7 @@ public class CameraMovement : MonoBehaviour
     float yaw, pitch;
     bool hijacked, rigHeld, swiping, turned;
     Vector2 swipeStart;
+    Tween cubeTurn;
 
     void Awake()
     {
@@ -86,9 +88,17 @@ public class CameraMovement : MonoBehaviour
 
     void TurnHorizontal(int direction)
     {
-        yaw = (yaw + 90 * direction) % 360;
-        horizontalJoint.DOKill();
-        horizontalJoint.DOLocalRotate(new Vector3(0, yaw, 0), moveTime).SetEase(ease);
+        if (anchor == DungeonMaster.menuAnchor)
+        {
+            // left brings the face on the right up, right the face on the left
+            TurnMenuCube(horizontalJoint.forward, direction);
+        }
+        else
+        {
+            yaw = (yaw + 90 * direction) % 360;
+            horizontalJoint.DOKill();
+            horizontalJoint.DOLocalRotate(new Vector3(0, yaw, 0), moveTime).SetEase(ease);
+        }
         onRotate.Invoke(direction);
         // tutorial step 1 asks the player to turn the camera
         if (TurnManager.Mode == TurnManager.GameMode.Tutorial && TutorialManager.instance.index == 1)
@@ -100,6 +110,12 @@ public class CameraMovement : MonoBehaviour
     /// <summary> Tilts between looking from below (-90) and from above (90). </summary>
     void TurnVertical(int direction)
     {
+        if (anchor == DungeonMaster.menuAnchor)
+        {
+            // up brings the face towards the camera up, down the face away from it
+            TurnMenuCube(horizontalJoint.right, direction);
+            return;
+        }
         pitch += 90 * direction;
         if (pitch > 90)
         {
@@ -111,6 +127,16 @@ public class CameraMovement : MonoBehaviour
         }
         verticalJoint.DOKill();
         verticalJoint.DOLocalRotate(new Vector3(pitch, 0, 0), moveTime).SetEase(ease);
+    }
+
+    /// <summary> A quarter turn of the menu cube around a world axis; a turn still running ends first. </summary>
+    void TurnMenuCube(Vector3 axis, int direction)
+    {
+        if (cubeTurn != null)
+        {
+            cubeTurn.Complete();
+        }
+        cubeTurn = anchor.DORotate((Quaternion.AngleAxis(-90 * direction, axis) * anchor.rotation).eulerAngles, moveTime).SetEase(ease);
     }
 
     /// <summary>

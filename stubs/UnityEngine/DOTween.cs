@@ -59,7 +59,7 @@ namespace DG.Tweening
             }
         }
 
-        internal void Complete()
+        public void Complete()
         {
             if (killed || complete || loops < 0) return;
             delay = 0;

@@ -135,7 +135,7 @@ namespace UnityEngine
             return (float)d;
         }
 
-        static Quaternion AngleAxis(float angle, Vector3 axis)
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
             double h = angle * Mathf.Deg2Rad * 0.5, s = Math.Sin(h);

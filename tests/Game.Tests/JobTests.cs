@@ -466,14 +466,12 @@ public class JobTests : GameTest
         Do("click Adventure", "wait 2");
         Assert.StartsWith("scenes: DungeonMenu\n", Show());
         Do("swipe left", "wait 1");
-        Assert.Contains("camera sees: Right, Top", Show());
+        Assert.Contains("SurvivalTitle: Survival", Show());
         Assert.Equal(MenuSelector.instance.selections.Length - 1, Field<int>(MenuSelector.instance, "index"));
         Do("swipe right", "wait 1", "tap MenuCube", "wait 1");
         Assert.Equal(0, Field<int>(MenuSelector.instance, "index"));
         Assert.Contains("shop items: ", Show());
-        Do("key Cancel", "wait 1");
-        MenuCube.instance.transform.rotation = Quaternion.Euler(0, 0, 90);
-        Do("wait 0.5", "tap MenuCube", "wait 3");
+        Do("key Cancel", "wait 1", "swipe left", "wait 1", "tap MenuCube", "wait 3");
         Assert.StartsWith("scenes: Survival, Base", Show());
         Clean();
     }
