@@ -186,6 +186,11 @@ public class JobTests : GameTest
         Assert.Contains("FloorCompleteText: Floor cleared!", cleared);
         Assert.Contains(" NextFloor ", cleared);
         Assert.Matches("T[0-9]+ Bottom: (.*, )?stairs open", cleared);
+        // An enemy the timeline spawns on the cleared floor falls too.
+        Unit late = Spawn<Unit_Shade>("T41");
+        late.healthBar.Damage(1000);
+        Do("wait 1");
+        Assert.True(late == null);
         Do("swipe up", "wait 1", "swipe up", "wait 1", "tap Stairs", "wait 4");
         string next = Show();
         Assert.Contains("floor 2 (Encounter)", next);
@@ -201,11 +206,14 @@ public class JobTests : GameTest
         Encounter();
         TurnManager.NPCs[0].healthBar.Damage(1000);
         Round();
+        Spawn<Unit_Manipulator>("T41");
         foreach (Unit hero in DungeonMaster.instance.party.ToArray())
         {
             Assert.DoesNotContain("Game Over", Show());
             hero.healthBar.Damage(1000);
         }
+        // The round's end after the fall: the enemies' turn does not go on.
+        TurnManager.SurvivalModeTick();
         string over = Show();
         Assert.Contains("GameOverTitle: Game Over", over);
         Assert.Contains("TurnsReached: You Made it to Turn: 2", over);
