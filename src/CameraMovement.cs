@@ -26,7 +26,6 @@ public class CameraMovement : MonoBehaviour
     float yaw, pitch;
     bool hijacked, rigHeld, swiping, turned;
     Vector2 swipeStart;
-    Tween cubeTurn;
 
     void Awake()
     {
@@ -132,11 +131,8 @@ public class CameraMovement : MonoBehaviour
     /// <summary> A quarter turn of the menu cube around a world axis; a turn still running ends first. </summary>
     void TurnMenuCube(Vector3 axis, int direction)
     {
-        if (cubeTurn != null)
-        {
-            cubeTurn.Complete();
-        }
-        cubeTurn = anchor.DORotate((Quaternion.AngleAxis(-90 * direction, axis) * anchor.rotation).eulerAngles, moveTime).SetEase(ease);
+        anchor.DOComplete();
+        anchor.DORotate((Quaternion.AngleAxis(-90 * direction, axis) * anchor.rotation).eulerAngles, moveTime).SetEase(ease);
     }
 
     /// <summary>

@@ -59,7 +59,7 @@ namespace DG.Tweening
             }
         }
 
-        public void Complete()
+        internal void Complete()
         {
             if (killed || complete || loops < 0) return;
             delay = 0;
