@@ -573,8 +573,6 @@ public class Selector : MonoBehaviour
                     // the 0.5 offset assumes that tween had finished.
                     forwardTransform.DOKill();
                     forwardTransform.DOMove(forwardTransform.position - currentSelector.transform.forward * 0.5f, rotSpeed * 0.5f).OnComplete(() => {
-                        if (callback != null)
-                            callback();
                         forwardTransform.GetComponent<SelectBox>().ReleaseChildren();
                         if(TurnManager.instance.mode == TurnManager.GameMode.Dungeon && TurnManager.Mode == TurnManager.GameMode.Encounter)
                         {
@@ -591,8 +589,8 @@ public class Selector : MonoBehaviour
                     backTransform = back[i].transform;
                     backTransform.DOKill();
                     backOrigin = backTransform.position;
-                    // Only the last back hit resets the shared state. Earlier hits just release
-                    // their own boxes, so that state is cleared once.
+                    // Only the last back hit runs the callback and resets the shared state. Earlier
+                    // hits just release their own boxes, so both happen once.
                     if (i == back.Length - 1)
                     {
                         backTransform.DOMove(backTransform.position + currentSelector.transform.forward * 0.5f, rotSpeed * 0.5f).OnComplete(() => {
@@ -615,8 +613,6 @@ public class Selector : MonoBehaviour
                     else
                     {
                         backTransform.DOMove(backTransform.position + currentSelector.transform.forward * 0.5f, rotSpeed * 0.5f).OnComplete(() => {
-                            if (callback != null)
-                                callback();
                             backTransform.GetComponent<SelectBox>().ReleaseChildren();
                             if (TurnManager.Mode == TurnManager.GameMode.Encounter)
                             {

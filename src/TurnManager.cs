@@ -83,6 +83,8 @@ public class TurnManager : MonoBehaviour
         // Static copies of inspector values let static methods read them without an instance.
         Mode = mode;
         gameOver = false;
+        // The faces are found again, so a reloaded Base binds units to its own cube.
+        sides = null;
 
         cubeTurnsLeft = SaveLoadSystem.currentSave != null ? SaveLoadSystem.currentSave.turnsLeft : cubeTurns;
         actionCount = setting_actionCount;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Manager;
 using UnityEngine;
@@ -373,6 +374,11 @@ public class JobTests : GameTest
         Assert.Contains("TurnNumber: 1", again);
         Assert.Contains("Icon1.Health: 30/30", again);
         Assert.Equal(4, DungeonMaster.instance.party.Count);
+        // The restarted run's rounds bind its units to the new cube's faces.
+        Do("click Continue", "wait 4");
+        Round();
+        FieldInfo side = typeof(Unit).GetField("side", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.All(DungeonMaster.instance.party, hero => Assert.Contains(side.GetValue(hero), Object.FindObjectsOfType<Side>()));
         Clean();
     }
 

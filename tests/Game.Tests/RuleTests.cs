@@ -350,4 +350,16 @@ public class RuleTests : GameTest
         Assert.False(Selector.instance.seperated);
         Clean();
     }
+
+    [Fact]
+    public void Versus_AMiddleSliceTurnTakesOneAction()
+    {
+        Do("click Versus", "wait 4");
+        // Slices are turned on Player 1's turn.
+        if (TurnManager.currentPlayerIndex == 1) TurnManager.EndTurn();
+        Do("drag T2 left", "wait 1", "click RotateLeft", "wait 1");
+        Assert.Contains("Player: Player 1", Show());
+        Assert.Contains("Actions: Actions 1/2", Show());
+        Clean();
+    }
 }
