@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Manager;
 using UnityEngine;
@@ -377,8 +376,7 @@ public class JobTests : GameTest
         // The restarted run's rounds bind its units to the new cube's faces.
         Do("click Continue", "wait 4");
         Round();
-        FieldInfo side = typeof(Unit).GetField("side", BindingFlags.NonPublic | BindingFlags.Instance);
-        Assert.All(DungeonMaster.instance.party, hero => Assert.Contains(side.GetValue(hero), Object.FindObjectsOfType<Side>()));
+        Assert.All(DungeonMaster.instance.party, hero => Assert.Contains(Field<Side>(hero, "side"), Object.FindObjectsOfType<Side>()));
         Clean();
     }
 
