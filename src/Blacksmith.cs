@@ -40,7 +40,7 @@ public class Blacksmith {
         int numWeapons = Random.Range(2, weapons.Length);
         List<int> indeces = new List<int>();
         for (int i = 0; i < numWeapons; i++) {
-            int index = Random.Range(2, weapons.Length);
+            int index = Random.Range(0, weapons.Length);
             // Rerolls a taken index at most ten times, so a duplicate index, and a repeated
             // weapon, can still get through.
             for (int o = 0; indeces.Contains(index) && o < 10; o++) {
@@ -95,7 +95,7 @@ public class Blacksmith {
             index = Random.Range(0, armors.Length);
         }
 
-        Armor armor = armors[index];
+        Armor armor = new Armor(armors[index].name, armors[index].description, armors[index].health) { value = armors[index].value };
         armor.enchant = Random.Range(tier, tier+2);
         
         List<Trait.ArmorTrait> traits = new List<Trait.ArmorTrait>();

@@ -186,6 +186,26 @@ public class RuleTests : GameTest
         Clean();
     }
 
+    [Fact]
+    public void Blacksmith_ArmorSmithedAgainFromOneEntry_ListsOnlyItsOwnTraits()
+    {
+        NewRun();
+        string description = Library("armor_library", "armor")[0].GetProperty("description").GetString();
+        Armor[] smithed = Enumerable.Range(0, 10).Select(i => Blacksmith.SmithArmor(10, 0)).ToArray();
+        Assert.All(smithed, a => Assert.Equal(description + string.Concat(a.traits.Select(t => "\n-Regenerating 2")), a.description));
+        Clean();
+    }
+
+    [Fact]
+    public void Restock_CanOpenWithAnyWeaponOfTheLibrary()
+    {
+        NewRun();
+        JsonElement[] weapons = Library("weapon_library", "weapons");
+        string[] firsts = Enumerable.Range(0, 20).Select(i => Blacksmith.RestockWeapons()[0].name).ToArray();
+        Assert.Contains(firsts, n => n == weapons[0].GetProperty("name").GetString() || n == weapons[1].GetProperty("name").GetString());
+        Clean();
+    }
+
     static JsonElement[] Library(string file, string field)
     {
         TextAsset json = (TextAsset)Resources.Load("JSON/" + file, typeof(TextAsset));
