@@ -50,6 +50,8 @@ public class PartyInventory : MonoBehaviour
     /// AddGold.
     /// </summary>
     private int gold;
+    // the running counter animation, stopped when the gold changes again
+    private Coroutine goldCounter;
     // gold is a property, only set through the proper methods and they can have more functinality.
     public int Gold
     {
@@ -83,10 +85,10 @@ public class PartyInventory : MonoBehaviour
         if (amount != 0)
         {
             // stop going if we're changing
-            StopCoroutine("AddGoldText");
+            if (goldCounter != null) StopCoroutine(goldCounter);
 
             // set the amount
-            StartCoroutine(AddGoldText(gold, gold + amount));
+            goldCounter = StartCoroutine(AddGoldText(gold, gold + amount));
 
             // Both coroutines wait 1.9 seconds, so the counter and the floating text start
             // together.
@@ -156,12 +158,14 @@ public class PartyInventory : MonoBehaviour
         yield return new WaitForSeconds(1.9f);
 
         // if they're adding gold displauy then updaet the text a bit
-        for (int i = startAmount; i <= endAmount; i++)
+        // Counts by a twentieth of the sum plus one, so about twenty waits, as each lasts at least a frame.
+        int step = (endAmount - startAmount) / 20 + 1;
+        for (int i = startAmount; i <= endAmount; i += step)
         {
             goldCount.text = i.ToString();
             // The step delay aims for about 2 seconds in total, capped at 0.1 seconds per step;
-            // for example, 100 gold gives 0.02 seconds per step.
-            float dynamicDelay = 2f / ((float)endAmount - (float)startAmount);
+            // for example, 10 gold gives 0.1 seconds per step, and 100 gold counts by 6 every 0.1 seconds.
+            float dynamicDelay = 2f * step / ((float)endAmount - (float)startAmount);
             if (dynamicDelay > .1f)
             {
                 dynamicDelay = .1f;

@@ -199,6 +199,7 @@ namespace UnityEngine
 
         // As in Unity, the name form stops only coroutines started by name; the scripts start none that way.
         public void StopCoroutine(string methodName) { }
+        public void StopCoroutine(Coroutine routine) { if (routine == null) throw new NullReferenceException("routine is null"); routine.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
     }
 

@@ -233,6 +233,28 @@ public class RuleTests : GameTest
         Clean();
     }
 
+    [Fact]
+    public void GoldCounter_CountsEvenThousandsInAboutTwoSeconds()
+    {
+        NewRun();
+        PartyInventory.instance.Gold = 5000;
+        Do("wait 5");
+        Assert.Contains("Gold: 5000", Show());
+        Clean();
+    }
+
+    [Fact]
+    public void GoldCounter_AChangeWhileItCountsStopsTheOldCount_SoItEndsOnTheNewTotal()
+    {
+        NewRun();
+        PartyInventory.instance.Gold = 100;
+        Do("wait 0.5");
+        PartyInventory.instance.Gold = 40;
+        Do("wait 5");
+        Assert.Matches("Gold: 40\\s", Show());
+        Clean();
+    }
+
     [System.Serializable]
     class Foreign : Accessory { }
 
