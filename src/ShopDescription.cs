@@ -89,6 +89,8 @@ public class ShopDescription : MonoBehaviour
 
     public void Buy()
     {
+        // A second click while the bubble closes finds the bought entry destroyed.
+        if (currentItem == null) return;
         Equipment eq = currentItem.GetEquipment();
         // When gold is short nothing is bought and the bubble just closes. Bought items are
         // destroyed, so each shop entry sells once.
