@@ -186,6 +186,26 @@ public class RuleTests : GameTest
         Clean();
     }
 
+    [Fact]
+    public void Blacksmith_ArmorSmithedAgainFromOneEntry_ListsOnlyItsOwnTraits()
+    {
+        NewRun();
+        string description = Library("armor_library", "armor")[0].GetProperty("description").GetString();
+        Armor[] smithed = Enumerable.Range(0, 10).Select(i => Blacksmith.SmithArmor(10, 0)).ToArray();
+        Assert.All(smithed, a => Assert.Equal(description + string.Concat(a.traits.Select(t => "\n-Regenerating 2")), a.description));
+        Clean();
+    }
+
+    [Fact]
+    public void Restock_CanOpenWithAnyWeaponOfTheLibrary()
+    {
+        NewRun();
+        JsonElement[] weapons = Library("weapon_library", "weapons");
+        string[] firsts = Enumerable.Range(0, 20).Select(i => Blacksmith.RestockWeapons()[0].name).ToArray();
+        Assert.Contains(firsts, n => n == weapons[0].GetProperty("name").GetString() || n == weapons[1].GetProperty("name").GetString());
+        Clean();
+    }
+
     static JsonElement[] Library(string file, string field)
     {
         TextAsset json = (TextAsset)Resources.Load("JSON/" + file, typeof(TextAsset));
@@ -210,6 +230,28 @@ public class RuleTests : GameTest
         Assert.Equal(5, PartyInventory.instance.Gold);
         Assert.Empty(PartyInventory.instance.partyInventory);
         Assert.Contains(item.name, Show());
+        Clean();
+    }
+
+    [Fact]
+    public void GoldCounter_CountsEvenThousandsInAboutTwoSeconds()
+    {
+        NewRun();
+        PartyInventory.instance.Gold = 5000;
+        Do("wait 5");
+        Assert.Contains("Gold: 5000", Show());
+        Clean();
+    }
+
+    [Fact]
+    public void GoldCounter_AChangeWhileItCountsStopsTheOldCount_SoItEndsOnTheNewTotal()
+    {
+        NewRun();
+        PartyInventory.instance.Gold = 100;
+        Do("wait 0.5");
+        PartyInventory.instance.Gold = 40;
+        Do("wait 5");
+        Assert.Matches("Gold: 40\\s", Show());
         Clean();
     }
 
