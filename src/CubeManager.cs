@@ -65,7 +65,7 @@ public class CubeManager : MonoBehaviour {
 
 		particleParent.DOMove(origPosition, time);
 		transform.DOMove(origPosition, time).OnComplete(() => {
-			CameraMovement.instance.HijackMovement(false);
+			CameraMovement.instance.ResumeControl(false);
 
 			if(callback != null) {
 				callback();

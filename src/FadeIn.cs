@@ -16,8 +16,7 @@ public class FadeIn : MonoBehaviour
         // The DOFade calls with duration 0 first force both layers to opaque so that the fade
         // always starts from black.
         rend.material.DOFade(1, 0f);
-        // Unlike the guarded calls, this runs even when no canvasImage is assigned.
-        CanvasImage.DOFade(1, 0f);
+        if (CanvasImage != null) { CanvasImage.DOFade(1, 0f); }
         if (autoFade)
         {
             if (CanvasImage != null) { CanvasImage.DOFade(0, 1f); }

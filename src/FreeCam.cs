@@ -21,9 +21,8 @@ public class FreeCam : MonoBehaviour {
         Vector3 forwardMove = transform.forward * Input.GetAxis("Vertical");
         Vector3 sideMove = transform.right * Input.GetAxis("Horizontal");
         transform.localPosition += (forwardMove + sideMove) * moveSpeed * Time.deltaTime;
-        // Mouse Y turns around the up axis and Mouse X around the right axis, which is the reverse
-        // of the usual mapping.
-        transform.Rotate(Vector3.up * rotY);
-        transform.Rotate(Vector3.right * rotX);
+        // Mouse X turns around the up axis and Mouse Y around the right axis.
+        transform.Rotate(Vector3.up * rotX);
+        transform.Rotate(Vector3.right * rotY);
     }
 }

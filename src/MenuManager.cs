@@ -59,7 +59,15 @@ public class MenuManager : MonoBehaviour
         tutorialMessage.GetComponent<CanvasGroup>().alpha = 0;
 
         // check whether they have seen it already
-        HideTutorial();
+        if (PlayerPrefs.GetString("TutorialComplete") == "true")
+        {
+            HideTutorial();
+        }
+        else
+        {
+            // prompt a first-time player
+            tutorialMessage.GetComponent<CanvasGroup>().alpha = 1;
+        }
     }
     #endregion //MethodDefinitions
 

@@ -37,7 +37,9 @@ public class Selections : MonoBehaviour {
         }
     }
     public void Rotate(float angleMultiplier) {
-        // The rotating flag is set here and cleared on completion but nothing shown reads it.
+        // The rotating flag is set here and cleared on completion, so a call while the box still
+        // turns is ignored.
+        if (rotating) return;
         rotating = true;
 
         Transform t = selections[currentSelection];

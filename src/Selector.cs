@@ -82,9 +82,9 @@ public class Selector : MonoBehaviour
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
-            // Escape puts a split slice back; the selector list is cleared even when no slice is
-            // held.
-            if (seperated && Input.GetKeyDown(KeyCode.Escape))
+            // Escape puts a split slice back once its tween has ended; the selector list is cleared
+            // even when no slice is held.
+            if (seperated && !moving && Input.GetKeyDown(KeyCode.Escape))
             {
                 if (currentSelector != null)
                 {
@@ -360,10 +360,10 @@ public class Selector : MonoBehaviour
             origAngle = Vector3.Angle(trans.up, dragStart - trans.position);
             origAngleSet = true;
         }
-        currentAngle = Vector3.Angle(dragStart + trans.position, dragEnd + trans.position);
+        currentAngle = Vector3.Angle(dragStart - trans.position, dragEnd - trans.position);
         // The sign of the cross product's y gives the turn direction. Past 20 degrees either way
         // the quarter turn is committed and moving blocks further input.
-        if (Vector3.Cross(dragStart + trans.position, dragEnd + trans.position).y < 0)
+        if (Vector3.Cross(dragStart - trans.position, dragEnd - trans.position).y < 0)
         {
             currentAngle = -currentAngle;
         }

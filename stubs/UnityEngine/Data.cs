@@ -55,6 +55,11 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Set(key, value); }
 
+        public static string GetString(string key, string defaultValue = "")
+        {
+            return Prefs.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
+        }
+
         public static void SetString(string key, string value) { Set(key, value); }
     }
 

@@ -10,8 +10,10 @@ using Xunit;
 public class JobTests : GameTest
 {
     [Fact]
-    public void MainMenu_OffersContinueOnlyWithASave_AndNewGameOpensTheRun()
+    public void MainMenu_PromptsTheTutorialUntilDismissed_OffersContinueOnlyWithASave_AndNewGameOpensTheRun()
     {
+        Assert.Contains("TutorialHint: New here?", Show());
+        Do("click HideTutorial");
         Assert.EndsWith("buttons: NewGame Adventure Survival Versus Tutorial", Show());
         File.WriteAllText(SavePath, "");
         SceneManager.LoadScene("MainMenu");
@@ -459,6 +461,9 @@ public class JobTests : GameTest
         Assert.Contains("camera sees: Right, Top", Show());
         Do("wait 2", "swipe right", "wait 1");
         Assert.Contains("camera sees: Front, Top", Show());
+        CubeManager.instance.SlideIn(null, 1f);
+        Do("wait 2", "swipe left", "wait 1");
+        Assert.Contains("camera sees: Right, Top", Show());
         Do("swipe down", "wait 1");
         Assert.Contains("camera sees: Top\n", Show());
         Clean();

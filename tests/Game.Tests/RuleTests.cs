@@ -324,6 +324,55 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void Slice_EscapeWhileAMiddleSliceSplitsOut_LeavesEveryPieceInPlace()
+    {
+        Encounter();
+        Selector.instance.rotSpeed = 1f;
+        Vector3[] at = Object.FindObjectsOfType<Cube>().Select(c => c.transform.position).ToArray();
+        Do("drag T5 right", "key Escape", "wait 2", "key Escape", "wait 1");
+        Assert.Equal(at, Object.FindObjectsOfType<Cube>().Select(c => c.transform.position), new Vec());
+        Assert.False(Selector.instance.seperated);
+        Clean();
+    }
+
+    [Fact]
+    public void Slice_WithTheRotateUIOff_TheDragThatSplitsAnOuterSliceTurnsIt()
+    {
+        Encounter();
+        Selector.instance.useRotateUI = false;
+        Do("drag T4 left", "wait 1");
+        Assert.DoesNotContain("Top: T1 T2 T3 / T4 T5 T6 / T7 T8 T9", Show());
+        Assert.False(Selector.instance.seperated);
+        Clean();
+    }
+
+    [Fact]
+    public void Selections_ARotateWhileTheBoxStillTurns_LeavesItAQuarterTurn()
+    {
+        Encounter();
+        Transform box = Selections.instance.transform.GetChild(0);
+        Vector3 up = box.up;
+        Selections.instance.Rotate(1);
+        Do("wait 0.1");
+        Selections.instance.Rotate(1);
+        Do("wait 1");
+        Assert.Equal(90f, Vector3.Angle(up, box.up), 1);
+        Assert.All(Selections.instance.selectedCubes, c => Assert.Same(Selections.instance.cubeParent, c.transform.parent));
+        Clean();
+    }
+
+    [Fact]
+    public void FreeCam_MouseXTurnsTheViewAroundUp()
+    {
+        Transform cam = new GameObject("FreeCam").AddComponent<FreeCam>().transform;
+        Input.SetAxis("Mouse X", 30);
+        Do("wait 0.1");
+        Assert.Equal(0f, cam.forward.y, 3);
+        Assert.True(cam.forward.x > 0.1f);
+        Clean();
+    }
+
+    [Fact]
     public void Round_StartedByTheLastCubeTurn_FindsTheFaceOfAnEnemyTheSliceCarried()
     {
         Encounter();
