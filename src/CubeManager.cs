@@ -48,8 +48,8 @@ public class CubeManager : MonoBehaviour {
 
 		CameraMovement.instance.HijackMovement(false);
 
-		particleParent.DOMove(Vector3.up * 50, time);
-		transform.DOMove(Vector3.up * 50, time).OnComplete(() => {
+		particleParent.DOMove(origPosition + Vector3.up * 50, time);
+		transform.DOMove(origPosition + Vector3.up * 50, time).OnComplete(() => {
 			CameraMovement.instance.ResumeControl(false);
 			if(callback != null) {
 				callback();
@@ -188,8 +188,7 @@ public class CubeManager : MonoBehaviour {
 						RaycastHit hit;
 						// Top-layer cubes probe upward for their top tile, which becomes a
 						// candidate start tile; bottom-layer cubes probe downward for door
-						// candidates. With one layer only the top branch runs, so endTiles stays
-						// empty.
+						// candidates. With one layer a cube is both, so endTiles is never empty.
 						if(Physics.Raycast(spawnpos, Vector3.up, out hit, 3f, tileMask)) {
 							RubricTile tile = hit.transform.GetComponent<RubricTile>();
 							
@@ -197,7 +196,7 @@ public class CubeManager : MonoBehaviour {
 						}
 					}
 					//store tiles only in the bottom layer as appropraite for end tiles
-					else if (j == 0) {
+					if (j == 0) {
 						RaycastHit hit;
 						if(Physics.Raycast(spawnpos, -Vector3.up, out hit, 3f, tileMask)) {
 							RubricTile tile = hit.transform.GetComponent<RubricTile>();

@@ -48,7 +48,7 @@ public class MenuCube : MonoBehaviour
 
         // slide the cube
         // to 50 units up
-        transform.DOMove(Vector3.up * 50f, time).SetEase(easing).OnComplete(() => {
+        transform.DOMove(origPosition + Vector3.up * 50f, time).SetEase(easing).OnComplete(() => {
             if (callback != null)
                 callback();
         });

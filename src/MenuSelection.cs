@@ -50,7 +50,7 @@ public class MenuSelection : MonoBehaviour
         if (title != null)
         {
             // have it look back the way it came instead of researching the orientation.
-            title.transform.LookAt(transform.position - Camera.main.transform.position);
+            title.transform.LookAt(title.transform.position + transform.position - Camera.main.transform.position);
         }
     }
 
