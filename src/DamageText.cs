@@ -43,7 +43,7 @@ public class DamageText : MonoBehaviour {
 
 		grunt.text.DOFade(0, 3);
 		// The entry becomes free only after the 3.5 second rise, outlasting the 3 second fade.
-		grunt.transform.DOLocalMoveY(1f, 3.5f).SetEase(Ease.Linear).OnComplete(() => { grunt.inUse = false; });
+		grunt.transform.DOLocalMoveY(grunt.transform.localPosition.y + 1f, 3.5f).SetEase(Ease.Linear).OnComplete(() => { grunt.inUse = false; });
 	}
 
 	void Update() {

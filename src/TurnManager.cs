@@ -186,7 +186,8 @@ public class TurnManager : MonoBehaviour
     {
         foreach (var npc in npcs)
         {
-            Destroy(npc);
+            // Entries the cube's rebuild already took with their tiles are skipped.
+            if (npc != null) Destroy(npc.gameObject);
         }
 
         npcs = NPCs = new List<Unit>();

@@ -58,6 +58,19 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void DamageNumber_RisesOneFromAboveTheHitUnit()
+    {
+        Encounter();
+        Unit knight = Hero<Unit_Knight>();
+        Vector3 start = knight.transform.position + knight.transform.up;
+        knight.healthBar.Damage(5);
+        DamageText text = Object.FindObjectsOfType<DamageText>().Single(d => Field<bool>(d, "inUse"));
+        Engine.Run(4f);
+        Assert.Equal(start + Vector3.up, text.transform.position, new Vec());
+        Clean();
+    }
+
+    [Fact]
     public void Slime_SplitsOnceWhenHitAtHalfHealth_TheCopyKeepsItsHealth()
     {
         Encounter();
@@ -300,6 +313,17 @@ public class RuleTests : GameTest
         Assert.Contains(" Rest Continue ", Show());
         Do("click Continue", "wait 4");
         Assert.Contains("floor 4 (Encounter)", Show());
+        Clean();
+    }
+
+    [Fact]
+    public void ClearNPCs_TakesTheFloorsEnemiesOutOfTheScene()
+    {
+        Encounter();
+        GameObject[] enemies = TurnManager.NPCs.Select(u => u.gameObject).ToArray();
+        TurnManager.instance.ClearNPCs();
+        Engine.Frame();
+        Assert.All(enemies, e => Assert.True(e == null));
         Clean();
     }
 
