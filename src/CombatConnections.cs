@@ -84,18 +84,18 @@ public class CombatConnections : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// True only when a Unit collider lies within 0.2 of both endpoints; AddConnection then creates
-	/// no line.
+	/// True only when a Unit collider other than the ends' own lies within 0.2 of both endpoints;
+	/// AddConnection then creates no line.
 	/// </summary>
 	private bool IsConnectionPresent(Connection connection) {
 		bool start = false, end = false;
 		foreach(Collider c in Physics.OverlapSphere(connection.startPos, 0.2f)) {
-			if(c.GetComponent<Unit>() != null) {
+			if(c.GetComponent<Unit>() != null && c.transform != connection.start) {
 				start = true;
 			}
 		}
 		foreach(Collider c in Physics.OverlapSphere(connection.endPos, 0.2f)) {
-			if(c.GetComponent<Unit>() != null) {
+			if(c.GetComponent<Unit>() != null && c.transform != connection.end) {
 				end = true;
 			}
 		}
