@@ -43,7 +43,7 @@ public class MenuManager : MonoBehaviour
         CheckTutorial();
 
         // check if a save file exits
-        if (File.Exists(Application.persistentDataPath + "saveData.cube"))
+        if (File.Exists(Path.Combine(Application.persistentDataPath, "saveData.cube")))
         {
             // enable continue button
             continueButton.interactable = true;

@@ -156,9 +156,7 @@ public class SaveLoadSystem {
         //try actually writing the save
         BinaryFormatter formatter = new BinaryFormatter();
 
-        // The file name is appended with no separator, so the file sits beside the data folder,
-        // not inside it.
-        string path = Application.persistentDataPath + "saveData.cube"; //the data is ephemeral during a run - the save file is deleted once it has been loaded
+        string path = Path.Combine(Application.persistentDataPath, "saveData.cube"); //the data is ephemeral during a run - the save file is deleted once it has been loaded
  
         // FileMode.Create overwrites any earlier save.
         using(FileStream stream = new FileStream(path, FileMode.Create)) {
@@ -170,7 +168,7 @@ public class SaveLoadSystem {
 
     public static void LoadGame() {
         //check if exists
-        string path = Application.persistentDataPath + "saveData.cube";
+        string path = Path.Combine(Application.persistentDataPath, "saveData.cube");
  
         // Without a file, currentSave keeps any snapshot already in memory and that is what gets
         // applied.
