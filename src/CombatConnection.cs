@@ -21,12 +21,12 @@ public class CombatConnection : MonoBehaviour {
 			return;
 		}
 
-		// Vector3.zero and -999 mark "not yet recorded", so baselines are taken on the first
-		// LateUpdate after both ends exist.
-		if(startPos == Vector3.zero) {
+		// -999 marks "not yet recorded", so baselines are taken on the first LateUpdate after both
+		// ends exist.
+		if(angleDiff == -999) {
 			startPos = start.localPosition;
 		}
-		if(endPos == Vector3.zero) {
+		if(angleDiff == -999) {
 			endPos = end.localPosition;
 		}
 		if(angleDiff == -999) {

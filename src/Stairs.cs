@@ -50,7 +50,7 @@ public class Stairs : MonoBehaviour
 
         // The box is centred on the collider centre in world position and turned with this
         // transform, unlike Side which uses an axis-aligned box.
-        Collider[] found = Physics.OverlapBox(transform.position + col.center, col.bounds.extents, transform.rotation, mask);
+        Collider[] found = Physics.OverlapBox(transform.TransformPoint(col.center), Vector3.Scale(col.size, transform.lossyScale) * 0.5f, transform.rotation, mask);
 
         for (int i = 0; i < found.Length; i++)
         {
