@@ -18,7 +18,6 @@ public class BannerAds : MonoBehaviour {
         while (!Advertisement.IsReady(placementId)) {
             yield return new WaitForSeconds(0.5f);
         }
-        BannerOptions options = new BannerOptions();
         Advertisement.Banner.Show(placementId);
     }
 

@@ -25,11 +25,7 @@ public class CombatConnection : MonoBehaviour {
 		// ends exist.
 		if(angleDiff == -999) {
 			startPos = start.localPosition;
-		}
-		if(angleDiff == -999) {
 			endPos = end.localPosition;
-		}
-		if(angleDiff == -999) {
 			angleDiff = Vector3.Angle(start.up, end.up);
 		}
 

@@ -219,7 +219,6 @@ public class CubeManager : MonoBehaviour {
 			allTiles[i].transform.position -= offset;
 		}
 
-		LayerMask tilemask = 1 << LayerMask.NameToLayer("Tile");
 		// Obstacles from a loaded save are re-placed on whichever tile collider lies within 0.1 of
 		// the stored position.
 		if(SaveLoadSystem.currentSave != null && SaveLoadSystem.currentSave.floor == DungeonMaster.FloorType.Encounter) {
@@ -227,7 +226,7 @@ public class CubeManager : MonoBehaviour {
                 SaveLoadSystem.SaveData.ObstacleState state = SaveLoadSystem.currentSave.obstacles[i];
                 GameObject newObs = Instantiate(obstaclesProps[state.obstacleIndex]);
 
-                Collider[] cols = Physics.OverlapSphere(state.assignedTilePosition.GetVector(), 0.1f, tilemask);
+                Collider[] cols = Physics.OverlapSphere(state.assignedTilePosition.GetVector(), 0.1f, tileMask);
                 RubricTile tile = null;
                 if(cols.Length > 0) {
                     tile = cols[0].GetComponent<RubricTile>();

@@ -19,7 +19,7 @@ public class DamageText : MonoBehaviour {
 	private static VertexGradient colors;
 
 	public static void DisplayDamage(int damage, Transform target) {
-		DamageText grunt = null;;
+		DamageText grunt = null;
 		// Takes the last free entry; the pool is assumed never to be exhausted.
 		for(int i = 0; i < pool.Length; i++) {
 			if(!pool[i].inUse) {

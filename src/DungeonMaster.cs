@@ -363,7 +363,7 @@ public class DungeonMaster : MonoBehaviour {
             loadUnit.LazyStarterKit();
             // Enemies are rescaled to the saved floor after the starter kit is applied, so the
             // kit's stats get scaled as well.
-            loadUnit.ScaleStatsToLevel(save.currentFloor + 0);
+            loadUnit.ScaleStatsToLevel(save.currentFloor);
             loadUnit.SpawnHealthBar();
             loadUnit.UpdateMaxHealth(false);
             loadUnit.healthBar.initialized = true;
@@ -388,11 +388,10 @@ public class DungeonMaster : MonoBehaviour {
     {
         foreach (Unit player in party)
         {
-            Component comp = player;
-            comp.transform.SetParent(null);
+            player.transform.SetParent(null);
             // Moved far above the board rather than disabled, so the units stay alive across
             // rebuilds.
-            comp.transform.position = Vector3.up * 100;
+            player.transform.position = Vector3.up * 100;
         }
     }
 

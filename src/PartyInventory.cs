@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Xml.Schema;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
@@ -165,7 +164,7 @@ public class PartyInventory : MonoBehaviour
             goldCount.text = i.ToString();
             // The step delay aims for about 2 seconds in total, capped at 0.1 seconds per step;
             // for example, 10 gold gives 0.1 seconds per step, and 100 gold counts by 6 every 0.1 seconds.
-            float dynamicDelay = 2f * step / ((float)endAmount - (float)startAmount);
+            float dynamicDelay = 2f * step / (endAmount - startAmount);
             if (dynamicDelay > .1f)
             {
                 dynamicDelay = .1f;

@@ -191,7 +191,6 @@ public class RubricTile : MonoBehaviour {
 		Obstacle obstacleBehaviour = obstacle.GetComponent<Obstacle>();
 		obstacleBehaviour.obstacleIndex = index;
 		obstacleBehaviour.assignedTile = transform;
-		BoxCollider coll = GetComponent<BoxCollider>();
 		obstacle.transform.SetParent(transform);
 		Vector3 pos = transform.position;
 		// Props sit slightly above the surface and are turned -90 degrees about X to stand up on

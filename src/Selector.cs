@@ -139,8 +139,7 @@ public class Selector : MonoBehaviour
                         {
                             // Collects every selector box crossing the touched piece;
                             // SelectDirection later keeps the one lined up with the drag.
-                            Collider[] cast = Physics.OverlapBox(transform.position, transform.localScale * 0.5f, transform.rotation, selectorMask);
-                            currentSelectors = cast;
+                            currentSelectors = Physics.OverlapBox(transform.position, transform.localScale * 0.5f, transform.rotation, selectorMask);
 
                             dragStart = transform.position;
                             dragEnd = dragStart;

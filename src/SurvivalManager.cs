@@ -149,9 +149,7 @@ public class SurvivalManager : MonoBehaviour
     {
         // The front event is handled before removal, and one new event is appended each tick, so
         // the timeline length stays constant.
-        TickEvent peekEvent = timeline[0];
-
-        ProcessEvent(peekEvent);
+        ProcessEvent(timeline[0]);
 
         timeline.RemoveAt(0);
         turnCount++;
@@ -307,8 +305,6 @@ public class SurvivalManager : MonoBehaviour
 
     public void SpawnEnemyFromPool()
     {
-        GameObject enemyType = null;
-
         List<SpawnableEnemy> currentLevelSpawns = new List<SpawnableEnemy>();
 
         // Starts at 1 so the roll below has a valid range even if no entry is rarer.
@@ -341,9 +337,7 @@ public class SurvivalManager : MonoBehaviour
         //Determine enemies below that rarity
         SpawnableEnemy selectedEnemy = currentLevelSpawns[UnityEngine.Random.Range(0, currentLevelSpawns.Count)];
 
-        enemyType = selectedEnemy.enemyPrefab;
-
-        Spawn(enemyType).spawnLibraryIndex = selectedEnemy.index;
+        Spawn(selectedEnemy.enemyPrefab).spawnLibraryIndex = selectedEnemy.index;
     }
 
     public Unit Spawn(GameObject enemyPrefab, Transform targetTile = null)

@@ -159,7 +159,7 @@ public class UnitIcon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         healthText.text = linkedHealth.currentHealth + "/" + linkedHealth.maxHealth;
        
         //update size of health bar
-        float healthPercentage = (float) linkedHealth.currentHealth / (float) linkedHealth.maxHealth;
+        float healthPercentage = (float) linkedHealth.currentHealth / linkedHealth.maxHealth;
         // Tweens the current bar's x scale toward that fraction of the max bar's scale over one
         // second.
         currentHealth.transform.DOScaleX(maxHealth.transform.localScale.x * healthPercentage, 1f);

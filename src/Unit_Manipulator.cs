@@ -67,7 +67,7 @@ public class Unit_Manipulator : Unit
         Transform cube = target.GetComponentInParent<Cube>().transform;
         LayerMask mask = 1 << LayerMask.NameToLayer("Selector");
         // Small box on the Selector layer; if nothing is found no turn happens.
-        Collider[] hitColliders = Physics.OverlapBox(cube.transform.position, Vector3.one * 0.25f, Quaternion.identity, mask);
+        Collider[] hitColliders = Physics.OverlapBox(cube.position, Vector3.one * 0.25f, Quaternion.identity, mask);
         
         if(hitColliders.Length < 1)
             return;

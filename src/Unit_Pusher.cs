@@ -27,8 +27,7 @@ public class Unit_Pusher : Unit
 
     public override Transform[] GetMovementOptions()
     {
-        List<Transform> list = new List<Transform>(base.GetMovementOptions());
-       return list.ToArray();
+        return base.GetMovementOptions();
     }
 
     public override Transform[] GetAttackOptions()

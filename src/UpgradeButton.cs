@@ -72,8 +72,8 @@ public class UpgradeButton : MonoBehaviour
     public void Toggle(bool show)
     {
         group.alpha = show ? 1 : 0;
-        group.interactable = show ? true : false;
+        group.interactable = show;
         // Alpha 0 alone would still catch clicks, so raycasts are turned off too.
-        group.blocksRaycasts = show ? true : false;
+        group.blocksRaycasts = show;
     }
 }

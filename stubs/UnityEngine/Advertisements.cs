@@ -3,8 +3,6 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult { Failed, Skipped, Finished }
 
-    public class BannerOptions { }
-
     public static class Advertisement
     {
         public static bool isInitialized { get; private set; }
