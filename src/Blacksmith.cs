@@ -69,11 +69,11 @@ public class Blacksmith {
 
         if (weapon.enchant > 0) {
             //Get Traits
-            int index2 = 0;
+            int roll = 0;
             int cutOffVal = 14;
             // Each roll in 0..18+tier above the cutoff adds a random trait, and the cutoff rises
             // by one each time. At tier 0 the first trait needs 15 to 18, four of nineteen values.
-            for (index2 = Random.Range(0, (19+tier)); index2 > cutOffVal; index2 = Random.Range(0, (19 + tier)), cutOffVal++) {
+            for (roll = Random.Range(0, (19+tier)); roll > cutOffVal; roll = Random.Range(0, (19 + tier)), cutOffVal++) {
                 Debug.Log("Adding enchantment");
                 traits.Add(traitLibrary.weaponTraits.ElementAt(Random.Range(0, traitLibrary.weaponTraits.Count)).Value);
             }
@@ -101,11 +101,11 @@ public class Blacksmith {
         List<Trait.ArmorTrait> traits = new List<Trait.ArmorTrait>();
        
         if(armor.enchant > 0) {
-            int index2 = 0;
+            int roll = 0;
             int cutOffVal= 14;
             // Same trait roll as weapons: more traits grow less likely, and higher tiers widen the
             // range.
-            for(index2= Random.Range(0, (19+tier));index2>cutOffVal; index2 = Random.Range(0, (19 + tier)), cutOffVal++) {
+            for(roll= Random.Range(0, (19+tier));roll>cutOffVal; roll = Random.Range(0, (19 + tier)), cutOffVal++) {
                 traits.Add(traitLibrary.armorTraits.ElementAt(Random.Range(0, traitLibrary.armorTraits.Count)).Value);
 
             }

@@ -162,13 +162,13 @@ public class CubeManager : MonoBehaviour {
 					// For dimensions 3x3x3 and spacing 1.2, positions run 0 to 2.4 on each axis,
 					// so maxDimensions becomes (2.4, 2.4, 2.4).
 					Vector3 spawnpos = new Vector3(i, j, k) * cubeSpacing;
-					GameObject instance = Instantiate(cubePrefab, spawnpos, Quaternion.identity, transform);
-					allTiles.Add(instance);
+					GameObject cube = Instantiate(cubePrefab, spawnpos, Quaternion.identity, transform);
+					allTiles.Add(cube);
 
 					Material tileMaterial = tileMaterials[Random.Range(0, tileMaterials.Length)];
 
 					if(tileMaterial && faceMaterial != null) {
-						RubricTile[] tiles = instance.GetComponentsInChildren<RubricTile>();
+						RubricTile[] tiles = cube.GetComponentsInChildren<RubricTile>();
 						foreach(RubricTile tile in tiles) {
 							tile.GetComponent<Renderer>().material = tileMaterial;
 							tile.transform.GetChild(0).GetComponent<Renderer>().material = faceMaterial;

@@ -50,9 +50,9 @@ public class RubricTile : MonoBehaviour {
 	}
 	public bool DisableIfCovered() {
 		RaycastHit hit;
-		LayerMask cubeMask = 1 << LayerMask.NameToLayer("Tile");
+		LayerMask tileMask = 1 << LayerMask.NameToLayer("Tile");
 		// Casting diagonally up and forward within 2 units detects a tile lying over this one.
-		if (Physics.Raycast(transform.position, transform.forward + transform.up, out hit, 2.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, transform.forward + transform.up, out hit, 2.0f, tileMask)) {
 			CubeManager.instance.tilesToDelete.Add(this);
 			return true;
 		}
@@ -79,45 +79,45 @@ public class RubricTile : MonoBehaviour {
 	public Transform[] GetSorroundingTiles() {
 		List<Transform> ts = new List<Transform>();
 		RaycastHit hit;
-		LayerMask cubeMask = 1 << LayerMask.NameToLayer("Tile");
+		LayerMask tileMask = 1 << LayerMask.NameToLayer("Tile");
 		ts.Add(transform);
 		// Rays reach 50 units and stop at the first tile hit, whether or not it is adjacent.
-		if (Physics.Raycast(transform.position, transform.forward + transform.right, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, transform.forward + transform.right, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, -transform.forward + transform.right, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, -transform.forward + transform.right, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, -transform.right - transform.forward, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, -transform.right - transform.forward, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, -transform.right + transform.forward, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, -transform.right + transform.forward, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, transform.forward, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, transform.forward, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, -transform.forward, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, -transform.forward, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, transform.right, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, transform.right, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}
 		}
-		if (Physics.Raycast(transform.position, -transform.right, out hit, 50.0f, cubeMask)) {
+		if (Physics.Raycast(transform.position, -transform.right, out hit, 50.0f, tileMask)) {
 			if (hit.collider.GetComponent<RubricTile>().Assignable()) {
 				ts.Add(hit.transform);
 			}

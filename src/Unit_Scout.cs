@@ -79,13 +79,13 @@ public class Unit_Scout : Unit
         // Starts from the base set; the loop below builds tileList but adds nothing to tempList.
         List<Unit> tempList = new List<Unit>(base.NearbyUnits());
        
-        foreach(RubricTile side in side.tiles)
+        foreach(RubricTile tile in side.tiles)
         {
             List<Transform> tileList = new List<Transform>();
-            for(int i = 0; i < side.transform.parent.childCount; i ++)
+            for(int i = 0; i < tile.transform.parent.childCount; i ++)
             {
-                Transform trans = side.transform.parent.GetChild(i);
-                if(trans == side.transform)
+                Transform trans = tile.transform.parent.GetChild(i);
+                if(trans == tile.transform)
                     continue;
                 if(trans.GetComponent<RubricTile>() != null && trans != assignedTile && !Physics.Raycast(trans.position, transform.up, 50f, tileMask))
                 {
