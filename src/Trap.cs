@@ -41,7 +41,7 @@ public class Trap : MonoBehaviour
         SpecialEffects.instance.PlayClouds(target.transform);
         // Damage is uniform in damage-variance..damage+variance inclusive; with 5 and 2 that is 3
         // to 7.
-        target.GetComponentInChildren<HealthBar>().Damage(Mathf.CeilToInt(damage + UnityEngine.Random.Range(-variance, variance + 1)));
+        target.GetComponentInChildren<HealthBar>().Damage(damage + UnityEngine.Random.Range(-variance, variance + 1));
         // Completing earlier tweens first stops stacked shakes from leaving the unit offset.
         target.transform.DOComplete();
         target.transform.DOShakePosition(0.33f, 0.2f, 30).OnComplete(() =>
